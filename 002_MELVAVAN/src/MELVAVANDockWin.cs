@@ -105,6 +105,14 @@ public partial class MELVAVANDockWin : IDockableWindowDef
 			}
 		}
 
+		private void SetupEvents()
+		{
+			DNewDocE = new IDocumentEvents_NewDocumentEventHandler(OnNewOpenDoc);
+			DOpenDocE = new IDocumentEvents_OpenDocumentEventHandler(OnNewOpenDoc);
+			((IDocumentEvents_Event)m_mxDoc).NewDocument += DNewDocE;
+			((IDocumentEvents_Event)m_mxDoc).OpenDocument += DOpenDocE;
+		}
+
 		private void OnNewOpenDoc()
 		{
 			// Subscribes only when the application's document is no longer the cached one.

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using ESRI.ArcGIS.esriSystem;
-using ChartCtl;
 using ESRI.ArcGIS.Framework;
 using ESRI.ArcGIS.SystemUI;
 using ESRI.ArcGIS.Geodatabase;
