@@ -351,7 +351,7 @@ namespace MELVAVAN
 			MELVAVANScheme scm = melvavan.GetScheme((string)cboxSchemes.SelectedItem);
 			if (scm == null) return;
 			// disable changes on predefined types
-			if (scm.name == "Default-Type" || scm.name == "Default-Ascii" || scm.name == "DefaultYesNo" || scm.name == "Default-Management" || scm.name == "Default-Ascii-5Pt" || scm.name == "Default-Management-5Pt")
+			if (scm.name == "Default-Type" || scm.name == "Default-Ascii" || scm.name == "DefaultYesNo" || scm.name == "Default-Management" || scm.name == "Default-Ascii-5pt" || scm.name == "Default-Management-5pt")
 			{
 				// These built-in scheme names are read-only, so every edit control is disabled.
 				// The grid mouse handlers check btnAddState and btnAddEntry for this same
@@ -787,7 +787,7 @@ namespace MELVAVAN
 				{
 					// The minimum must lie strictly below the first break. With Vals[0]=10, a
 					// minimum of 10 is refused and 9.5 is accepted.
-					if ((double)scm.Vals[0] >= d)
+					if (d >= (double)scm.Vals[0])
 					{
 						MessageBox.Show("Attempt to set minimum greater than first range value");
 						return;

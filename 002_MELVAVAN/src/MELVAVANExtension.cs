@@ -40,11 +40,25 @@ namespace MELVAVAN
         public MELVAVANClass ext_melvavan = null;
 
 		/* Log file functions */
+		private static string m_logFile = null;
+		// The finalizer writes from the collector's thread, so every write takes this lock.
+		private static readonly object m_logLock = new object();
+
+		/// <summary>
+		/// Starts MELVAVAN.log beside the add-in afresh.
+		/// </summary>
 		public static void StartLogFile()
 		{
+			lock (m_logLock)
+			{
+				m_logFile = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "MELVAVAN.log");
+				System.IO.File.WriteAllText(m_logFile, "");
+			}
 		}
 		public static void MessageToLogFile(string s)
 		{
+			lock (m_logLock)
+				System.IO.File.AppendAllText(m_logFile, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + s + Environment.NewLine);
 		}
 
 			
@@ -95,7 +109,7 @@ namespace MELVAVAN
 		/// </summary>
 		public bool OpenCase(string filename)
 		{	
-			if (ext_melvavan != null) return false;
+			if (ext_melvavan != null && ext_melvavan.classifyLayer != null) return false;
 			MessageToLogFile("Open MELVAVAN case " + filename);
 			if (filename == "") 
 			{	System.Windows.Forms.OpenFileDialog fdlg = new System.Windows.Forms.OpenFileDialog();
