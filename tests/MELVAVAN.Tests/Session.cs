@@ -136,6 +136,66 @@ namespace MELVAVAN.Tests
 			Click("MELVAVAN Case", "New");
 		}
 
+		/// <summary>
+		/// Case > Save or Save As, answering the file dialog and declining to save the networks.
+		/// </summary>
+		public void Save(string item, string file)
+		{
+			Ui.Answer(Ui.File(file), Ui.Message("save network file", "No"));
+			Click("MELVAVAN Case", item);
+		}
+
+		/// <summary>
+		/// Case > Close without saving.
+		/// </summary>
+		public void Close()
+		{
+			Ui.Answer(Ui.Message("Do you want to save current case", "No"));
+			Click("MELVAVAN Case", "Close");
+		}
+
+		public void Options(Action<Form> answer)
+		{
+			Ui.Answer(answer);
+			Click("MELVAVAN Case", "Options");
+		}
+
+		/// <summary>
+		/// Options: asset value from the sample network.
+		/// </summary>
+		public void NetworkAssets()
+		{
+			Options(form =>
+			{
+				Ui.Answer(Ui.Message("will clear Asset Value", "Yes"));
+				Ui.Press(form, "Netica Network");
+				Ui.Press(form, "OK");
+			});
+		}
+
+		/// <summary>
+		/// Opens and cancels the table of every component, which creates its classification table.
+		/// </summary>
+		public void OpenAllTables()
+		{
+			foreach (string node in TableNodes())
+			{
+				Ui.Answer(form => Ui.Press(form, "Cancel"));
+				TreeMenu(node, "Table...");
+			}
+		}
+
+		public string[] TableNodes()
+		{
+			System.Collections.Generic.List<string> nodes = new System.Collections.Generic.List<string> { "Susceptibility", "Sensitivity", "Asset_Value", "Consequence", "Risk" };
+			foreach (string landUse in Case.classifyAttributes)
+			{
+				nodes.Add("Management/" + landUse);
+				nodes.Add("Likelihood/" + landUse);
+			}
+			return nodes.ToArray();
+		}
+
 		public void Dispose()
 		{
 			Ui.Run(() => Host.MainWindow.Close());

@@ -143,12 +143,16 @@ namespace MELVAVAN.Tests
 		}
 
 		/// <summary>
-		/// Presses the button whose text, without its mnemonic, is the given text.
+		/// Presses the button or radio button whose name, or text without its mnemonic, is given.
 		/// </summary>
 		public static void Press(Control parent, string text)
 		{
 			foreach (Control c in All(parent))
-				if (c is Button && c.Text.Replace("&", "") == text) { ((Button)c).PerformClick(); return; }
+			{
+				if (c.Name != text && c.Text.Replace("&", "") != text) continue;
+				if (c is Button) { ((Button)c).PerformClick(); return; }
+				if (c is RadioButton) { ((RadioButton)c).PerformClick(); return; }
+			}
 			throw new Exception("No button " + text + " on " + parent.Text);
 		}
 
@@ -177,7 +181,7 @@ namespace MELVAVAN.Tests
 		{
 			return dialog =>
 			{
-				All(dialog).Find(c => c is ComboBox).Text = path;
+				All(dialog).Find(c => c.GetType() == typeof(ComboBox) && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown).Text = path;
 				foreach (Control c in All(dialog))
 					if (c is Button && (c.Text.Replace("&", "") == "Open" || c.Text.Replace("&", "") == "Save")) { ((Button)c).PerformClick(); return; }
 				throw new Exception("No Open or Save button on " + dialog.Text);
