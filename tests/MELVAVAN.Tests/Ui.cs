@@ -45,12 +45,12 @@ namespace MELVAVAN.Tests
 					try
 					{
 						action();
-						if (s_answerError != null) throw new Exception("A dialog answer failed", s_answerError);
 						if (s_answers.Count > 0) throw new Exception(s_answers.Count + " dialog answers were not used");
 					}
 					catch (Exception e) { error = e; }
 					finally
 					{
+						if (s_answerError != null) error = new Exception("A dialog answer failed: " + s_answerError.Message, s_answerError);
 						s_answers.Clear();
 						s_answerError = null;
 						done.Set();
