@@ -43,7 +43,7 @@ namespace MELVAVAN.Tests
 		/// <summary>
 		/// Clicks a grid cell as the mouse does, at a point that the grid's hit test finds in it.
 		/// </summary>
-		public static void ClickCell(DataGrid grid, int row, int column)
+		public static void ClickCell(DataGrid grid, int row, int column, string mouse = "OnMouseDown")
 		{
 			for (int y = 0; y < grid.Height; y++)
 				for (int x = 0; x < grid.Width; x += 4)
@@ -51,7 +51,7 @@ namespace MELVAVAN.Tests
 					DataGrid.HitTestInfo hit = grid.HitTest(x, y);
 					if (hit.Type != DataGrid.HitTestType.Cell || hit.Row != row || hit.Column != column) continue;
 					grid.CurrentCell = new DataGridCell(row, column);
-					Invoke(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+					Invoke(grid, mouse, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
 					return;
 				}
 			throw new Exception("No cell " + row + ", " + column + " on the grid");
