@@ -250,12 +250,14 @@ namespace MELVAVAN {
 			Close();
 		}
 		/// <summary>
-		/// AutoCheck is off, so Checked changes only here. Each branch first saves the current grid
-		/// into the classifier, then rebuilds the table in the other layout.
+		/// AutoCheck is off, and each branch sets Checked to match the table. Each branch first saves
+		/// the current grid into the classifier, then rebuilds the table in the other layout.
 		/// </summary>
 		private void rdbReduced_Click(object sender, EventArgs e) {
             MELVAVANClass melvavan = (MELVAVANClass)this.Tag;
-			if(rdbReduced.Checked) {
+			// The table's own flag is read, since Mono flips Checked before Click even with
+			// AutoCheck off.
+			if(((MELVAVANTableClassify)melvavan.SelectedNode.Tag).isReduced) {
 				// Now it is reduced. Switch to the full table.
 				MELVAVANTableClassify classify = (MELVAVANTableClassify)melvavan.SelectedNode.Tag;
 				// Must run before isReduced changes, or edits made in the old layout are lost.

@@ -57,7 +57,12 @@ namespace MELVAVAN.Tests
 					}
 				});
 			}
-			if (!done.WaitOne(TimeSpan.FromMinutes(2))) throw new TimeoutException("UI action did not finish");
+			if (!done.WaitOne(TimeSpan.FromMinutes(1)))
+			{
+				string open = "";
+				foreach (Form form in Application.OpenForms) open += " [" + form.Text + (form is Form && form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance) != null ? ": " + MessageOf(form) : "") + "]";
+				throw new TimeoutException("UI action did not finish; open:" + open);
+			}
 			if (error != null) throw new Exception(error.Message, error);
 		}
 

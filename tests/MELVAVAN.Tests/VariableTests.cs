@@ -15,7 +15,7 @@ namespace MELVAVAN.Tests
 	/// </summary>
 	public class VariableTests
 	{
-		private static Action<Form> Variable(string name, string field, string scheme, params Action<Form>[] refusals)
+		public static Action<Form> Variable(string name, string field, string scheme, params Action<Form>[] refusals)
 		{
 			return form =>
 			{
