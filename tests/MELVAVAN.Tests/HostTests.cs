@@ -36,6 +36,7 @@ namespace MELVAVAN.Tests
 							if (!(item is ToolStripSeparator)) Assert.True(item.Enabled, item.Text);
 					}
 					Assert.Equal(new string[] { "New", "Open", "Close", "Save", "Save As", "", "Options" }, Texts(((ToolStripMenuItem)s.Host.MainMenu.Items[1]).DropDownItems));
+					Assert.True(s.Host.Toolbar.Items[2].Enabled);
 					Assert.Same(s.Tree, s.Host.DockArea.Controls[0]);
 					Assert.False(s.Host.DockArea.Visible);
 				});

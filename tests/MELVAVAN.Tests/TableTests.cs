@@ -22,22 +22,23 @@ namespace MELVAVAN.Tests
 		}
 
 		/// <summary>
-		/// Answers the assets table: every category of every land use rated as given, each
-		/// influence set, and the three weights, then Accept.
+		/// Answers the assets table: the categories of each table (economic, environmental, social)
+		/// rated per land use as given, each influence set, and the three weights, then Accept.
 		/// </summary>
-		public static Action<Form> Assets(string[] ratings, string influence, string econ, string enviro, string social)
+		public static Action<Form> Assets(string[][] ratings, string influence, string econ, string enviro, string social)
 		{
 			return form =>
 			{
-				foreach (string name in new string[] { "gridEcon", "gridEnviro", "gridSocial" })
+				string[] grids = { "gridEcon", "gridEnviro", "gridSocial" };
+				for (int g = 0; g < grids.Length; g++)
 				{
-					DataGrid grid = Ui.Find<DataGrid>(form, name);
+					DataGrid grid = Ui.Find<DataGrid>(form, grids[g]);
 					Ui.Find<TabControl>(form, "tabsAssets").SelectedTab = (TabPage)grid.Parent;
 					DataTable table = (DataTable)grid.DataSource;
 					for (int column = 1; column < table.Columns.Count; column++)
 					{
 						Pick(grid, 0, column, influence);
-						for (int row = 1; row < table.Rows.Count; row++) Pick(grid, row, column, ratings[row - 1]);
+						for (int row = 1; row < table.Rows.Count; row++) Pick(grid, row, column, ratings[g][row - 1]);
 					}
 				}
 				Ui.Find<ComboBox>(form, "cboxWghtEcon").SelectedItem = econ;
@@ -61,7 +62,8 @@ namespace MELVAVAN.Tests
 						DataGrid econ = Ui.Find<DataGrid>(form, "gridEcon");
 						Assert.Equal(new string[] { "Land use", "Land_Value", "Production" }, ((DataTable)econ.DataSource).Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToArray());
 						Assert.Equal(4, ((DataTable)Ui.Find<DataGrid>(form, "gridSocial").DataSource).Columns.Count);
-						Assets(new string[] { "High", "Low" }, "Strong", "Very strong", "Medium", "None")(form);
+						string[] ratings = { "High", "Low" };
+						Assets(new string[][] { ratings, ratings, ratings }, "Strong", "Very strong", "Medium", "None")(form);
 						PercentChart chart = Ui.Find<PercentChart>(form, "weightChart");
 						Assert.Equal(new float[] { 4 / 6f, 2 / 6f, 0 }, chart.ChartData);
 					});
