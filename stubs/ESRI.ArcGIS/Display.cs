@@ -42,7 +42,6 @@ namespace ESRI.ArcGIS.Display
 
 	public enum esriSimpleFillStyle
 	{
-		esriSFSSolid = 0,
 		esriSFSBackwardDiagonal = 5
 	}
 

@@ -32,9 +32,6 @@ namespace ESRI.ArcGIS.Framework
 		void OnCreate(object hook);
 		void OnDestroy();
 		int ChildHWND { get; }
-		string Caption { get; }
-		string Name { get; }
-		object UserData { get; }
 	}
 
 	public interface IRootLevelMenu

@@ -65,7 +65,6 @@ namespace ESRI.ArcGIS.Geoprocessing
 
 	public interface IGPParameter
 	{
-		string Name { get; }
 		IGPDataType DataType { get; }
 		esriGPParameterDirection Direction { get; }
 		IGPValue Value { get; }
@@ -78,7 +77,6 @@ namespace ESRI.ArcGIS.Geoprocessing
 
 	public class GPParameterClass : IGPParameter, IGPParameterEdit
 	{
-		public string Name { get; set; }
 		public IGPDataType DataType { get; set; }
 		public esriGPParameterDirection Direction { get; set; }
 		public IGPValue Value { get; set; }
@@ -92,7 +90,6 @@ namespace ESRI.ArcGIS.Geoprocessing
 
 	public interface IGPTool
 	{
-		string Name { get; }
 		IArray ParameterInfo { get; }
 		void Execute(IArray paramvalues, ITrackCancel trackcancel, IGPEnvironmentManager envMgr, IGPMessages message);
 	}

@@ -4,15 +4,8 @@ namespace ESRI.ArcGIS.SystemUI
 {
 	public interface ICommand
 	{
-		int Bitmap { get; }
 		string Caption { get; }
-		string Category { get; }
-		bool Checked { get; }
 		bool Enabled { get; }
-		int HelpContextID { get; }
-		string HelpFile { get; }
-		string Message { get; }
-		string Name { get; }
 		string Tooltip { get; }
 		void OnClick();
 		void OnCreate(object hook);
@@ -27,15 +20,12 @@ namespace ESRI.ArcGIS.SystemUI
 	public interface IMenuDef
 	{
 		string Caption { get; }
-		string Name { get; }
 		int ItemCount { get; }
 		void GetItemInfo(int pos, IItemDef itemDef);
 	}
 
 	public interface IToolBarDef
 	{
-		string Caption { get; }
-		string Name { get; }
 		int ItemCount { get; }
 		void GetItemInfo(int pos, IItemDef itemDef);
 	}

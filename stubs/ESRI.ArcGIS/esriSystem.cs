@@ -16,21 +16,17 @@ namespace ESRI.ArcGIS.esriSystem
 
 	public enum esriExtensionState
 	{
-		esriESEnabled = 1,
-		esriESDisabled = 2
+		esriESEnabled = 1
 	}
 
 	public interface IExtension
 	{
-		string Name { get; }
 		void Startup(ref object initializationData);
 		void Shutdown();
 	}
 
 	public interface IExtensionConfig
 	{
-		string ProductName { get; }
-		string Description { get; }
 		esriExtensionState State { get; set; }
 	}
 

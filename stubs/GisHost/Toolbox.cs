@@ -19,11 +19,6 @@ namespace GisHost
 			m_tool = new ShapeAreaTool(map);
 		}
 
-		public string Name
-		{
-			get { return "Toolbox"; }
-		}
-
 		public void Startup(ref object initializationData)
 		{
 		}
@@ -39,7 +34,7 @@ namespace GisHost
 
 		public IGPTool GetToolbyNameString(string name)
 		{
-			if (name != m_tool.Name) throw new ArgumentException("No tool named " + name);
+			if (name != "ShapeArea") throw new ArgumentException("No tool named " + name);
 			return m_tool;
 		}
 	}
@@ -57,27 +52,21 @@ namespace GisHost
 			m_map = map;
 		}
 
-		public string Name
-		{
-			get { return "ShapeArea"; }
-		}
-
 		public IArray ParameterInfo
 		{
 			get
 			{
 				IArray parameters = new ArrayClass();
-				parameters.Add(NewParameter("in_layer", new GPFeatureLayerTypeClass(), esriGPParameterDirection.esriGPParameterDirectionInput));
-				parameters.Add(NewParameter("object_id", new GPLongTypeClass(), esriGPParameterDirection.esriGPParameterDirectionInput));
-				parameters.Add(NewParameter("area", new GPDoubleTypeClass(), esriGPParameterDirection.esriGPParameterDirectionOutput));
+				parameters.Add(NewParameter(new GPFeatureLayerTypeClass(), esriGPParameterDirection.esriGPParameterDirectionInput));
+				parameters.Add(NewParameter(new GPLongTypeClass(), esriGPParameterDirection.esriGPParameterDirectionInput));
+				parameters.Add(NewParameter(new GPDoubleTypeClass(), esriGPParameterDirection.esriGPParameterDirectionOutput));
 				return parameters;
 			}
 		}
 
-		private static GPParameterClass NewParameter(string name, IGPDataType type, esriGPParameterDirection direction)
+		private static GPParameterClass NewParameter(IGPDataType type, esriGPParameterDirection direction)
 		{
 			GPParameterClass parameter = new GPParameterClass();
-			parameter.Name = name;
 			parameter.DataType = type;
 			parameter.Direction = direction;
 			return parameter;

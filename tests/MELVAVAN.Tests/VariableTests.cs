@@ -208,7 +208,6 @@ namespace MELVAVAN.Tests
 			public IDocument Document { get { return m_host.Document; } }
 			public int hWnd { get { return m_host.hWnd; } }
 			public IExtension FindExtensionByCLSID(UID id) { return this; }
-			public string Name { get { return "ShapeArea"; } }
 			public void Startup(ref object data) { }
 			public void Shutdown() { }
 			public IArcToolbox ArcToolbox { get { return this; } }
