@@ -207,5 +207,34 @@ namespace MELVAVAN.Tests
 				});
 			}
 		}
+
+		[Fact]
+		public void LandUsesAreNeverDoubledAndUnknownOnesAreNotRemoved()
+		{
+			using (Session s = new Session())
+			{
+				Ui.Run(() =>
+				{
+					s.NewCase("Forest", "Urban");
+					s.NetworkAssets();
+					MELVAVANAssets assets = new MELVAVANAssets();
+					Assert.True(assets.Init(s.Case, "LandUse", s.Case.classifyAttributes));
+					s.Node("Asset_Value").Tag = assets;
+					s.Case.AppendLandUse("Urban");
+					assets.AppendLandUse("Forest");
+					s.Case.RemoveLandUse("Pasture");
+					assets.RemoveLandUse("Pasture");
+					Assert.Equal(new string[] { "Forest", "Urban" }, s.Case.classifyAttributes);
+					Assert.Equal(2, s.Node("Management").Nodes.Count);
+					Assert.Equal(2, assets.dataEcon.Length);
+					s.Case.AppendLandUse("Pasture");
+					Assert.Equal(3, assets.dataSocial.Length);
+					Assert.Equal(new string[] { "Land_Value", "Production" }, assets.catEcon);
+					s.Case.RemoveLandUse("Forest");
+					Assert.Equal(new string[] { "Urban", "Pasture" }, new string[] { assets.dataEnviro[0][0], assets.dataEnviro[1][0] });
+					Assert.Equal("Pasture", s.Node("Likelihood").Nodes[1].Text);
+				});
+			}
+		}
 	}
 }

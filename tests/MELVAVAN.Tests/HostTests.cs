@@ -26,6 +26,7 @@ namespace MELVAVAN.Tests
 					Assert.Contains(typeof(MELVAVANDockWin).GUID, MxDockableWindows.Category.CLSIDs);
 					Assert.Contains(typeof(MenuHelp).GUID, MxCommands.Category.CLSIDs);
 					Assert.Equal(esriExtensionState.esriESEnabled, s.Ext.State);
+					Assert.Contains(" Netica started", File.ReadAllText(Path.Combine(Session.AddinFolder, "MELVAVAN.log")));
 					Assert.Equal(new string[] { "Tools", "MELVAVAN Case" }, Texts(s.Host.MainMenu.Items));
 					Assert.Equal(new string[] { "MELVAVAN Case", "Tools", "Display tree view" }, Texts(s.Host.Toolbar.Items));
 					foreach (ToolStripMenuItem menu in s.Host.MainMenu.Items)
