@@ -127,15 +127,14 @@ namespace MELVAVAN.Tests
 						Ui.Find<TextBox>(form, "tboxName").Text = "Hazard";
 						Ui.Find<ComboBox>(form, "cboxScheme").SelectedItem = "Default-Ascii";
 						DataGrid grid = Ui.Find<DataGrid>(form, "datagrid");
-						SchemeTests.ClickCell(grid, 0, 1, "OnMouseUp");
-						ComboBox fields = (ComboBox)((DataGridTextBoxColumn)grid.TableStyles[0].GridColumnStyles[1]).TextBox.Controls[0];
-						Assert.DoesNotContain("Soil", fields.Items.Cast<object>());
-						fields.SelectedItem = "PctLow";
-						// Mono's grid does not move its current row past the rows it was bound
-						// with, so the other states' fields are put in the grid's table directly.
-						DataTable rows = (DataTable)grid.DataSource;
-						rows.Rows[1]["Percentage"] = "PctModerate";
-						rows.Rows[2]["Percentage"] = "PctHigh";
+						string[] fields = { "PctLow", "PctModerate", "PctHigh" };
+						for (int row = 0; row < fields.Length; row++)
+						{
+							SchemeTests.ClickCell(grid, row, 1, "OnMouseUp");
+							ComboBox combo = (ComboBox)((DataGridTextBoxColumn)grid.TableStyles[0].GridColumnStyles[1]).TextBox.Controls[0];
+							Assert.DoesNotContain("Soil", combo.Items.Cast<object>());
+							combo.SelectedItem = fields[row];
+						}
 						Ui.Press(form, "Apply");
 					});
 					s.TreeMenu("Management/Forest", "Add", "Attribute Probability...");
