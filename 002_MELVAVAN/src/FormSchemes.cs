@@ -596,9 +596,10 @@ namespace MELVAVAN
 				if (cdlgStates.ShowDialog() == DialogResult.OK)
 				{
 					// The colour is written to the grid row and to the scheme at the same index so
-					// that both stay in step.
-					dta.Rows[dg.CurrentCell.RowNumber][0] = ColorTranslator.ToWin32(cdlgStates.Color);
-					scm.Colors[dg.CurrentCell.RowNumber] = ColorTranslator.ToWin32(cdlgStates.Color);
+					// that both stay in step. The clicked row is read from the hit test, since Mono
+					// raises MouseDown before it moves the current cell.
+					dta.Rows[hti.Row][0] = ColorTranslator.ToWin32(cdlgStates.Color);
+					scm.Colors[hti.Row] = ColorTranslator.ToWin32(cdlgStates.Color);
 				}
 			}
 		}
@@ -691,14 +692,11 @@ namespace MELVAVAN
 					MessageBox.Show("Entries already contains "+gsd.Value+" ...");
 				else
 				{
-					DataTable dta = (DataTable)gridEntries.DataSource;
-					DataRow newRow = dta.NewRow();
-					newRow[0] = value;
-					// A new entry is labelled with the first state. The row is added to the table
-					// only if the scheme accepts the entry.
-					newRow[1] = scm.States[0];
+					// A new entry is labelled with the first state. Rerunning the selection handler
+					// rebuilds both grids from the scheme, as adding a state does: a row added to
+					// the empty table of a shown grid leaves Mono's DataGrid stuck on its first row.
 					if (scm.addEntry(value,(string)scm.States[0]))
-						dta.Rows.Add(newRow);
+						cboxSchemes_SelectedIndexChanged(sender,e);
 					else
 						MessageBox.Show("Attempt to add improper entry");
 				}			

@@ -104,6 +104,9 @@ namespace MELVAVAN {
 			grid_tc.TableStyles.Add(new DataGridTableStyle());
 			grid_tc.TableStyles[0].GridColumnStyles.Add(dgcs_name);
 			grid_tc.TableStyles[0].AllowSorting = false;
+			// The cell being edited is covered by its column's text box, which takes the click
+			// instead of the grid: a one-cell table's only cell is edited from the start.
+			((DataGridTextBoxColumn)grid_tc.TableStyles[0].GridColumnStyles[m_table.Columns.Count-1]).TextBox.MouseDown += new MouseEventHandler(this.tboxResult_MouseDown);
 		}
 		protected override void Dispose(bool disposing){
 			if(disposing){
@@ -220,6 +223,14 @@ namespace MELVAVAN {
 				DataGridTextBoxColumn dgcs = (DataGridTextBoxColumn)dg.TableStyles[0].GridColumnStyles[table.Columns.Count-1];
 				dgcs.TextBox.Controls.Add(cbox_tc);
 			}
+		}
+		/// <summary>
+		/// A click on the result column's text box is handed to grid_tc_MouseDown at the grid's
+		/// coordinates.
+		/// </summary>
+		private void tboxResult_MouseDown(object sender, MouseEventArgs e){
+			Control box = (Control)sender;
+			grid_tc_MouseDown(grid_tc, new MouseEventArgs(e.Button, e.Clicks, box.Left + e.X, box.Top + e.Y, e.Delta));
 		}
 		private void datacomboCtl_SelectedIndexChanged(object sender, EventArgs e) {
 			ComboBox cbo = (ComboBox)sender;

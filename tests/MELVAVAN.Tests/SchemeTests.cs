@@ -41,20 +41,23 @@ namespace MELVAVAN.Tests
 		}
 
 		/// <summary>
-		/// Clicks a grid cell as the mouse does, at a point that the grid's hit test finds in it.
+		/// Clicks a grid cell in its middle as the mouse does: the button goes down and up on the
+		/// topmost control there, such as the edit box that covers the cell being edited.
 		/// </summary>
-		public static void ClickCell(DataGrid grid, int row, int column, string mouse = "OnMouseDown")
+		public static void ClickCell(DataGrid grid, int row, int column)
 		{
-			for (int y = 0; y < grid.Height; y++)
-				for (int x = 0; x < grid.Width; x += 4)
-				{
-					DataGrid.HitTestInfo hit = grid.HitTest(x, y);
-					if (hit.Type != DataGrid.HitTestType.Cell || hit.Row != row || hit.Column != column) continue;
-					grid.CurrentCell = new DataGridCell(row, column);
-					Invoke(grid, mouse, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
-					return;
-				}
-			throw new Exception("No cell " + row + ", " + column + " on the grid");
+			Rectangle cell = grid.GetCellBounds(row, column);
+			Point at = new Point(cell.X + cell.Width / 2, cell.Y + cell.Height / 2);
+			DataGrid.HitTestInfo hit = grid.HitTest(at);
+			Assert.True(hit.Type == DataGrid.HitTestType.Cell && hit.Row == row && hit.Column == column, "No cell " + row + ", " + column + " on the grid");
+			Control target = grid;
+			for (Control child = grid.GetChildAtPoint(at); child != null && child.Visible; child = target.GetChildAtPoint(at))
+			{
+				at.Offset(-child.Left, -child.Top);
+				target = child;
+			}
+			Invoke(target, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0));
+			Invoke(target, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0));
 		}
 
 		[Fact]
@@ -119,18 +122,19 @@ namespace MELVAVAN.Tests
 						for (int i = 0; i < 3; i++) Ui.Press(form, "btnAddEntry");
 
 						DataGrid entries = Ui.Find<DataGrid>(form, "gridEntries");
-						ClickCell(entries, 0, 1);
+						ClickCell(entries, 1, 1);
 						ComboBox label = (ComboBox)((DataGridTextBoxColumn)entries.TableStyles[0].GridColumnStyles[1]).TextBox.Controls[0];
 						label.SelectedItem = "B";
-						Assert.Equal("B", s.Case.GetScheme("Kind").LabelOf("x"));
+						Assert.Equal("B", s.Case.GetScheme("Kind").LabelOf("y"));
+						Assert.Equal("A", s.Case.GetScheme("Kind").LabelOf("x"));
 
 						DataGrid states = Ui.Find<DataGrid>(form, "gridStates");
 						((ColorDialog)form.GetType().GetField("cdlgStates", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Color = Color.Red;
 						Ui.Answer(dialog => Ui.Press(dialog, "OK"));
-						ClickCell(states, 0, 0);
-						Ui.Answer(Ui.Message("State 'A' must be deleted from entries first"));
+						ClickCell(states, 1, 0);
+						Ui.Answer(Ui.Message("State 'B' must be deleted from entries first"));
 						Ui.Press(form, "btnDelState");
-						Ui.Press(form, "btnDown");
+						Ui.Press(form, "btnUp");
 						Ui.Press(form, "btnDelEntry");
 
 						TextBox description = Ui.Find<TextBox>(form, "tboxDesc");
@@ -144,9 +148,9 @@ namespace MELVAVAN.Tests
 					s.Click("Tools", "Scheme Manager");
 					MELVAVANScheme kind = s.Case.GetScheme("Kind");
 					Assert.Equal(new object[] { "B", "A" }, kind.States.ToArray());
-					Assert.Equal(new object[] { 0, 0xFF }, kind.Colors.ToArray());
-					Assert.Equal(new object[] { "y" }, kind.Vals.ToArray());
-					Assert.Equal("A", kind.LabelOf("y"));
+					Assert.Equal(new object[] { 0xFF, 0 }, kind.Colors.ToArray());
+					Assert.Equal(new object[] { "x" }, kind.Vals.ToArray());
+					Assert.Equal("A", kind.LabelOf("x"));
 					Assert.Equal("Two kinds", kind.description);
 					Assert.Null(s.Case.GetScheme("Spare"));
 				});

@@ -143,6 +143,23 @@ namespace MELVAVAN.Tests
 			}
 		}
 
+		[Fact]
+		public void TableOfANodeWithoutVariablesTakesItsOneOutcome()
+		{
+			using (Session s = new Session())
+			{
+				Ui.Run(() =>
+				{
+					s.NewCase("Forest");
+					Ui.Answer(Outcomes("Fair"));
+					s.TreeMenu("Management/Forest", "Table...");
+					MELVAVANTableClassify table = (MELVAVANTableClassify)s.Node("Management/Forest").Tag;
+					Assert.Equal(new string[] { "Fair" }, table.data[0]);
+					Assert.True(table.ValidValues());
+				});
+			}
+		}
+
 		private static MELVAVANScheme Scheme(int states)
 		{
 			MELVAVANScheme scheme = new MELVAVANSchemeDiscrete();

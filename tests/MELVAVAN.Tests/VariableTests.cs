@@ -130,7 +130,7 @@ namespace MELVAVAN.Tests
 						string[] fields = { "PctLow", "PctModerate", "PctHigh" };
 						for (int row = 0; row < fields.Length; row++)
 						{
-							SchemeTests.ClickCell(grid, row, 1, "OnMouseUp");
+							SchemeTests.ClickCell(grid, row, 1);
 							ComboBox combo = (ComboBox)((DataGridTextBoxColumn)grid.TableStyles[0].GridColumnStyles[1]).TextBox.Controls[0];
 							Assert.DoesNotContain("Soil", combo.Items.Cast<object>());
 							combo.SelectedItem = fields[row];
