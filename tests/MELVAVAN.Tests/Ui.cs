@@ -59,7 +59,6 @@ namespace MELVAVAN.Tests
 			}
 			if (!done.WaitOne(TimeSpan.FromMinutes(1)))
 			{
-				System.Diagnostics.Process.Start("kill", "-QUIT " + System.Diagnostics.Process.GetCurrentProcess().Id).WaitForExit();
 				string open = "";
 				foreach (Form form in Application.OpenForms) open += " [" + form.Text + (form is Form && form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance) != null ? ": " + MessageOf(form) : "") + "]";
 				throw new TimeoutException("UI action did not finish; open:" + open);
