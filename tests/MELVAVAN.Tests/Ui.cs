@@ -61,7 +61,11 @@ namespace MELVAVAN.Tests
 			{
 				string open = "";
 				foreach (Form form in Application.OpenForms) open += " [" + form.Text + (form is Form && form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance) != null ? ": " + MessageOf(form) : "") + "]";
-				throw new TimeoutException("UI action did not finish; open:" + open);
+				// A UI thread that does not come back holds up every later test. It is also how a
+				// crash of Mono's libgdiplus on the finalizer thread shows (see .ci/run), so the test
+				// host is ended: the run is reported aborted, with the test that was running.
+				Console.Error.WriteLine("UI action did not finish; open:" + open);
+				System.Diagnostics.Process.GetCurrentProcess().Kill();
 			}
 			if (error != null) throw new Exception(error.Message, error);
 		}
