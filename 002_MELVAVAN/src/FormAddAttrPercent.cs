@@ -271,9 +271,10 @@ namespace MELVAVAN
 			// scheme list.
 			MELVAVANScheme sh = (MELVAVANScheme)mgr.schemes[cboxScheme.SelectedIndex];
 			
-			// Clearing drops any percentages already chosen; changing scheme restarts the field
-			// assignment.
-			datatable.Clear();
+			// A new empty table drops any percentages already chosen; changing scheme restarts the
+			// field assignment. The table is replaced and bound again rather than cleared and refilled
+			// in place, which leaves Mono's DataGrid stuck on its first row once the form is shown.
+			datatable = datatable.Clone();
 
 			// Add each state to grid...
 			for(int i=0; i<sh.countStates; i++)
@@ -282,6 +283,7 @@ namespace MELVAVAN
 				dr["State"] = sh.States[i];
 				this.datatable.Rows.Add(dr);
 			}
+			datagrid.DataSource = this.datatable;
 		}
 
 		private void datagrid_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)

@@ -125,7 +125,9 @@ namespace MELVAVAN.Tests
 					Ui.Answer(form =>
 					{
 						Ui.Find<TextBox>(form, "tboxName").Text = "Hazard";
-						Ui.Find<ComboBox>(form, "cboxScheme").SelectedItem = "Default-Ascii";
+						ComboBox schemes = Ui.Find<ComboBox>(form, "cboxScheme");
+						Assert.Equal("Default-Ascii", schemes.SelectedItem);
+						schemes.SelectedItem = "Default-Management";
 						DataGrid grid = Ui.Find<DataGrid>(form, "datagrid");
 						string[] fields = { "PctLow", "PctModerate", "PctHigh" };
 						for (int row = 0; row < fields.Length; row++)
@@ -140,6 +142,7 @@ namespace MELVAVAN.Tests
 					s.TreeMenu("Management/Forest", "Add", "Attribute Probability...");
 					MELVAVANAttrPercent hazard = (MELVAVANAttrPercent)s.Node("Management/Forest/Hazard").Tag;
 					Assert.Equal(new string[] { "PctLow", "PctModerate", "PctHigh" }, hazard.percentfield);
+					Assert.Equal("Default-Management", hazard.scheme);
 
 					Ui.Answer(form =>
 					{
