@@ -155,9 +155,10 @@ namespace MELVAVAN {
       // Skalfaktor som behövs för att stapelchartvärdet skall få plats kontrollen
       double scaleFactor = (double)(yttersta - 2*marginTop) / max;
       
-      // The bitmap is sized only on the first draw and reused afterwards. Later changes to the
-      // control height, the bar count or the legend setting do not change its size.
-      if(picture.Image == null) {
+      // The bitmap is reused while its size still fits the control height, the bar count and
+      // the legend setting; otherwise it is made anew.
+      if(picture.Image == null || picture.Image.Height != yttersta || picture.Image.Width != (ChartLegend ? innersta + 100 : innersta)) {
+        if(picture.Image != null) picture.Image.Dispose();
         if(ChartLegend)
           picture.Image = new Bitmap(innersta + 100, yttersta);
         else
@@ -201,6 +202,7 @@ namespace MELVAVAN {
                          System.Drawing.Brushes.Black, 
                          new PointF(0, (float)(yttersta-((int)(scaleFactor*i)+marginTop+7))));
           }
+        gainsboroPen.Dispose();
       }
 
       // Teckensnittsfärg 
@@ -223,6 +225,7 @@ namespace MELVAVAN {
         if(ChartData[i] > 0 ) {
           Brush bgBrush = new LinearGradientBrush(rect, getLightColor(barColor, 50), getDarkColor(barColor, 50), LinearGradientMode.ForwardDiagonal);  
           g.FillRectangle(bgBrush, rect);
+          bgBrush.Dispose();
         }
 
         if(ChartShowValues)
@@ -249,6 +252,7 @@ namespace MELVAVAN {
           rect = new Rectangle((int)point.X, (int)point.Y, 10, 10);
           Brush bgBrush = new LinearGradientBrush(rect, getLightColor(barColor, 55), getDarkColor(barColor, 55), LinearGradientMode.ForwardDiagonal);  
           g.FillRectangle(bgBrush, rect);
+          bgBrush.Dispose();
           // When labels are set, they need at least as many entries as ChartData, or indexing
           // fails.
           if(ChartLabels != null)
@@ -257,6 +261,9 @@ namespace MELVAVAN {
           g.DrawRectangle(new Pen(this.ForeColor), r);
         }
       }
+      textBrush.Dispose();
+      blackPen.Dispose();
+      g.Dispose();
     }
 
     /// <summary>

@@ -250,6 +250,11 @@ namespace MELVAVAN
 				MessageBox.Show("Please select a field...", "MELVAVAN Attribute");
 				return;
 			}
+			if(cboxScheme.SelectedIndex == -1)
+			{
+				MessageBox.Show("Please select a scheme...", "MELVAVAN Attribute");
+				return;
+			}
 			// check if chosen field belongs to chosen scheme
 			MELVAVANScheme s = (MELVAVANScheme)melvavan.schemes[cboxScheme.SelectedIndex];
 			if( s.validateShallow( (ITable)melvavan.classifyLayer.FeatureClass, melvavan.classifyLayer.FeatureClass.Fields.FindField( (string)cboxField.SelectedItem ) ) == false)

@@ -113,9 +113,9 @@ namespace MELVAVAN
 				// the rows that the loop below fills; the order matters.
 				cboxScheme.SelectedIndex = this.cboxScheme.Items.IndexOf(attr.scheme);
 
-				// Assumes the stored scheme still exists and has at least as many states as saved
-				// fields, otherwise the row index is out of range.
-				for(int i=0; i<attr.percentfield.Length; i++)
+				// Fields past the scheme's states, or all of them when the stored scheme is gone,
+				// have no row and are dropped.
+				for(int i=0; i<attr.percentfield.Length && i<this.datatable.Rows.Count; i++)
 					this.datatable.Rows[i]["Percentage"] = attr.percentfield[i];
 
 			}
@@ -347,6 +347,9 @@ namespace MELVAVAN
 			if(this.tboxName.Text == "") { MessageBox.Show("Please enter a name for variable...", "MELVAVAN"); return; }
 			if(!this.tboxNameValidate(true))
 				return;
+			if(this.cboxScheme.SelectedIndex == -1) { MessageBox.Show("Please select a scheme...", "MELVAVAN"); return; }
+			foreach(DataRow dr in this.datatable.Rows)
+				if(dr["Percentage"] == DBNull.Value) { MessageBox.Show("Please select a field for each state...", "MELVAVAN"); return; }
 			
 			MELVAVANClass mgr = (MELVAVANClass)this.Tag;
 			MELVAVANAttrPercent attr;

@@ -58,9 +58,9 @@ namespace MELVAVAN
                 // The handler is called directly so the table is rebuilt with one row per state of
                 // the stored scheme before the saved percentages are copied into it.
                 cboxScheme_SelectedIndexChanged(cboxScheme, null);
-                // This assumes the stored array has no more entries than the scheme has states; an
-                // extra entry would index past the last row.
-                for (int i = 0; i < cp.percent.Length; i++)
+                // Entries past the scheme's states, or all of them when no scheme is selected,
+                // have no row and are dropped.
+                for (int i = 0; i < cp.percent.Length && i < datatable_mixed.Rows.Count; i++)
                 {
                     datatable_mixed.Rows[i]["Percentage"] = cp.percent[i];
                 }
@@ -83,6 +83,8 @@ namespace MELVAVAN
 		private void cboxScheme_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			MELVAVANClass melvavan = (MELVAVANClass)Tag;
+			// With no selection the grid is left empty.
+			if (cboxScheme.SelectedIndex == -1) { datatable_mixed.Clear(); return; }
 			// The combo box items were added in the same order as melvavan.schemes, so the selected
 			// index maps directly to the scheme.
 			MELVAVANScheme s = (MELVAVANScheme)melvavan.schemes[cboxScheme.SelectedIndex];
@@ -271,6 +273,15 @@ namespace MELVAVAN
             // The name is checked once more on Apply, because the text-changed warnings do not
             // stop the user from continuing.
             if (!tboxNameValidate(true)) return;
+            if (cboxScheme.SelectedIndex == -1)
+            {
+                MessageBox.Show("Please select a scheme...", "MELVAVAN"); return;
+            }
+            foreach (DataRow dr in datatable_mixed.Rows)
+                if (dr["Percentage"] == DBNull.Value)
+                {
+                    MessageBox.Show("Please enter a percentage for each state...", "MELVAVAN"); return;
+                }
 
             MELVAVANClass melvavan = (MELVAVANClass)Tag;
             MELVAVANConstPercent cp;
@@ -288,8 +299,7 @@ namespace MELVAVAN
             cp.percent = new int[datatable_mixed.Rows.Count];
             for (int i = 0; i < datatable_mixed.Rows.Count; i++)
             {
-                // The Percentage column is typed as int, so the cast works for filled cells; a
-                // cell cleared to DBNull would make this cast throw.
+                // The Percentage column is typed as int, and empty cells were refused above.
                 cp.percent[i] =(int)datatable_mixed.Rows[i]["Percentage"];
             }
             // The second argument tells AddAttr whether to treat the object as a replacement or as

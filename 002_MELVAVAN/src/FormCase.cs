@@ -31,6 +31,8 @@ namespace MELVAVAN{
 		public IField LanduseField = null;
 		public string[] LanduseAttributes = null;
 		private bool isNew = false;
+		// The layers listed in cboxLayer, in the same order.
+		private ArrayList layers = new ArrayList();
 		public FormCase(IMap map){
 			this.Tag = map;
 			InitializeComponent();
@@ -53,8 +55,9 @@ namespace MELVAVAN{
 				IFeatureLayer featureLayer = (IFeatureLayer)layer;
 				if(featureLayer.DataSourceType == "Personal Geodatabase Feature Class"){
 					cboxLayer.Items.Add(layer.Name);
-					// Only the first match is kept; picking another entry in the combo does not
-					// change LanduseLayer.
+					layers.Add(featureLayer);
+					// The first match is kept until cboxLayer_SelectedIndexChanged takes the
+					// chosen one.
 					if(LanduseLayer==null)LanduseLayer = featureLayer;
 				}
                 layer = enumlayer.Next();
@@ -228,6 +231,7 @@ namespace MELVAVAN{
 			// In edit mode the single field entry is kept, not refilled from the layer.
 			if(!isNew) return;
 			if(LanduseLayer==null) return;
+			LanduseLayer = (IFeatureLayer)layers[cboxLayer.SelectedIndex];
 			cboxField.Items.Clear();
 			for(int i =0; i < LanduseLayer.FeatureClass.Fields.FieldCount; i++){
 				IField landuseField = LanduseLayer.FeatureClass.Fields.get_Field(i);
@@ -257,7 +261,8 @@ namespace MELVAVAN{
 				// Stops after 100 values; since that check runs first, Accept is enabled when
 				// there was at least one value.
 				if(cnt++ ==100){ MessageBox.Show("Over 100 unique values, truncated to first 100...");return;}
-				lboxChoice.Items.Add(row1.get_Value(0));
+				// A null value names no land use, so it is not offered.
+				if(row1.get_Value(0) != DBNull.Value) lboxChoice.Items.Add(row1.get_Value(0));
 				btnAccept.Enabled = true;
 				row1 = csr1.NextRow();
 			}

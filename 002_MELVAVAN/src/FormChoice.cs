@@ -159,7 +159,7 @@ namespace MELVAVAN
 			while(rTable != null)
 			{
 				//Don't need more that 20 items in comboBox
-				if(i++ > 20)
+				if(i++ >= 20)
 				{
 					MessageBox.Show("Over 20 unique values, truncated domain list to first 20...");
 					break;

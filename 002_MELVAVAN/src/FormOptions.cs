@@ -208,6 +208,7 @@ namespace MELVAVAN
 			// 
 			// rbtnDef5
 			// 
+			this.rbtnDef5.AutoCheck = false;
 			this.rbtnDef5.Location = new System.Drawing.Point(32, 48);
 			this.rbtnDef5.Name = "rbtnDef5";
 			this.rbtnDef5.Size = new System.Drawing.Size(240, 24);
@@ -217,6 +218,7 @@ namespace MELVAVAN
 			// 
 			// rbtnDef3
 			// 
+			this.rbtnDef3.AutoCheck = false;
 			this.rbtnDef3.Checked = true;
 			this.rbtnDef3.Location = new System.Drawing.Point(32, 24);
 			this.rbtnDef3.Name = "rbtnDef3";

@@ -624,6 +624,8 @@ namespace MELVAVAN
 				cb.SelectedItem = dta.Rows[hti.Row][1];
 				cb.SelectedIndexChanged += new EventHandler(gridEntry_SelectedIndexChanged);
 				DataGridTextBoxColumn gs = (DataGridTextBoxColumn)dg.TableStyles[0].GridColumnStyles[1];
+				// The combo of an earlier click is disposed, which also takes it off the text box.
+				while (gs.TextBox.Controls.Count > 0) gs.TextBox.Controls[0].Dispose();
 				gs.TextBox.Controls.Add(cb);
 			}
 		}
@@ -745,11 +747,15 @@ namespace MELVAVAN
 			if (cboxSchemes.SelectedIndex == -1) return;
 			MELVAVANClass melvavan = (MELVAVANClass)Tag;
 			// check if scheme is used by an attribute
+			// Management's attributes sit one level down, under its land-use nodes.
+			System.Collections.ArrayList nodes = new System.Collections.ArrayList(melvavan.components.Nodes);
 			foreach (TreeNode tn in melvavan.components.Nodes)
+				if (tn.Text == "Management") nodes.AddRange(tn.Nodes);
+			foreach (TreeNode tn in nodes)
 			{
-				// Only attributes under Susceptibility, Sensitivity, or a node whose parent is
-				// Management are checked. Their child nodes carry MELVAVANAttr in Tag.
-				if ((tn.Text == "Susceptibility" || tn.Text == "Sensitivity" || 
+				// Only attributes under Susceptibility, Sensitivity, Asset_Value, or a node whose
+				// parent is Management are checked. Their child nodes carry MELVAVANAttr in Tag.
+				if ((tn.Text == "Susceptibility" || tn.Text == "Sensitivity" || tn.Text == "Asset_Value" || 
 					(tn.Parent != null && tn.Parent.Text == "Management")))
 				{
 					foreach (TreeNode tnd in tn.Nodes)

@@ -205,7 +205,9 @@ namespace MELVAVAN {
 			DataGrid.HitTestInfo hit = dg.HitTest(e.X, e.Y);
 			// Only the last column can be edited; clicks anywhere else do nothing.
 			if(hit.Type == DataGrid.HitTestType.Cell && hit.Column == table.Columns.Count - 1) {
-				// on the result column, display a combobox to edit the value:
+				// on the result column, display a combobox to edit the value; the one shown
+				// before is disposed, which also takes it off its text box.
+				if(cbox_tc != null) cbox_tc.Dispose();
 				cbox_tc = new ComboBox();
 				cbox_tc.Cursor = Cursors.Arrow;
 				cbox_tc.DropDownStyle = ComboBoxStyle.DropDown;

@@ -250,7 +250,7 @@ namespace MELVAVAN
             for (int i = 0; i < dt.Columns.Count; i++)
             {
                 // A direct cast is used here, so a DBNull cell throws; data cells below are read
-                // with ToString, which turns DBNull into an empty string.
+                // with "as string", which keeps an unfilled cell null for the validity checks.
                 infl[i] = (string)dt.Rows[0][i];
             }
             // A table with no rows makes this size -1 and throws, and the influence read above
@@ -261,7 +261,7 @@ namespace MELVAVAN
                 data[i] = new string[dt.Columns.Count];
                 for (int j = 0; j < dt.Columns.Count; j++)
                 {
-                    data[i][j] = dt.Rows[i + 1][j].ToString();
+                    data[i][j] = dt.Rows[i + 1][j] as string;
                 }
             }
         }

@@ -302,19 +302,19 @@ namespace MELVAVAN
 			for(int i=0; i<attributeTable.Fields.FieldCount; i++) {
 				string name = attributeTable.Fields.get_Field(i).Name;
 				if(name.StartsWith("Susceptibility_"))
-					num = Int32.Parse(name.Substring(15,1));
+					num = Int32.Parse(name.Substring(15));
 				else if(name.StartsWith("Management_"))
-					num = Int32.Parse(name.Substring(11,1));
+					num = Int32.Parse(name.Substring(11));
 				else if(name.StartsWith("Likelihood_"))
-					num = Int32.Parse(name.Substring(11,1));
+					num = Int32.Parse(name.Substring(11));
 				else if(name.StartsWith("Sensitivity_"))
-					num = Int32.Parse(name.Substring(12,1));
+					num = Int32.Parse(name.Substring(12));
 				else if(name.StartsWith("Asset_Value_"))
-					num = Int32.Parse(name.Substring(12,1));
+					num = Int32.Parse(name.Substring(12));
 				else if(name.StartsWith("Consequence_"))
-					num = Int32.Parse(name.Substring(12,1));
+					num = Int32.Parse(name.Substring(12));
 				else if(name.StartsWith("Risk_"))
-					num = Int32.Parse(name.Substring(5,1));
+					num = Int32.Parse(name.Substring(5));
 				// num keeps its value from the last matching field, so a field with none of the
 				// prefixes repeats the previous number, which cannot change the maximum.
 				if(num > max) max = num;

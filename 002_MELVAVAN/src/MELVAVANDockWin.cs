@@ -119,6 +119,8 @@ public partial class MELVAVANDockWin : IDockableWindowDef
 			if (m_mxDocument != m_app.Document)
 			{
 				m_mxDocument = m_app.Document as MxDocument;
+				m_mxDoc = m_app.Document as IMxDocument;
+				dockWinForm.mxArcGIS = m_mxDoc;
 				((IDocumentEvents_Event)m_mxDoc).NewDocument += DNewDocE;
 				((IDocumentEvents_Event)m_mxDoc).OpenDocument += DOpenDocE;
 			}

@@ -212,6 +212,7 @@ namespace MELVAVAN
 						melvavan.AppendLandUse(fClass.LanduseAttributes[i]);
 				}
 			}
+			fClass.Dispose();
 		}
 
 		/// <summary>
@@ -247,6 +248,7 @@ namespace MELVAVAN
 			MELVAVANClass melvavan =  (MELVAVANClass)treeMELVAVAN.Tag;
 			FormAddMethod fdlg = new FormAddMethod(melvavan);
 			fdlg.ShowDialog();
+			fdlg.Dispose();
 		}
 
 		private void AddAttrComponent(object sender, System.EventArgs e)
@@ -254,6 +256,7 @@ namespace MELVAVAN
 			MELVAVANClass melvavan =  (MELVAVANClass)treeMELVAVAN.Tag;
 			FormAddAttr fdlg = new FormAddAttr(melvavan);
 			fdlg.ShowDialog();
+			fdlg.Dispose();
 		}
 
 		private void AddConstPercentComponent(object sender, System.EventArgs e)
@@ -261,6 +264,7 @@ namespace MELVAVAN
 			MELVAVANClass melvavan =  (MELVAVANClass)treeMELVAVAN.Tag;
 			FormAddConstPercent fdlg = new FormAddConstPercent(melvavan);
 			fdlg.ShowDialog();
+			fdlg.Dispose();
 		}
 
 		private void AddAttrPercentComponent(object sender, System.EventArgs e)
@@ -268,6 +272,7 @@ namespace MELVAVAN
 			MELVAVANClass melvavan =  (MELVAVANClass)treeMELVAVAN.Tag;
 			FormAddAttrPercent fdlg = new FormAddAttrPercent(melvavan);
 			fdlg.ShowDialog();
+			fdlg.Dispose();
 		}
 
 		private void DelAttrComponent(object sender, System.EventArgs e)
@@ -303,6 +308,7 @@ namespace MELVAVAN
 
 			FormAssets fdlg = new FormAssets(melvavan);
 			fdlg.ShowDialog();
+			fdlg.Dispose();
 		}
 			
 		private void ClearTable(object sender, System.EventArgs e)
@@ -316,6 +322,7 @@ namespace MELVAVAN
 			MELVAVANClass melvavan =  (MELVAVANClass)treeMELVAVAN.Tag;
 			FormTable fTable = new FormTable(melvavan);
 			fTable.ShowDialog();
+			fTable.Dispose();
 		}
 		
 		private void RunClassify(object sender, System.EventArgs e)
@@ -325,9 +332,8 @@ namespace MELVAVAN
 			// "Run..." has '.' at index 4, so it falls through to -1 instead of a run number.
 			if(Char.IsNumber(mnuItem.Text, 4))
 			{
-				// The menu text is "Run N", so the digit sits at index 4 and only a single digit
-				// is read. With ten or more runs, "Run 12" parses as run 1.
-				int i = int.Parse(mnuItem.Text.Substring(4,1));
+				// The menu text is "Run N", so the number starts at index 4.
+				int i = int.Parse(mnuItem.Text.Substring(4));
 				melvavan.ClassifyBNet(i);
 			}
 			else
@@ -338,9 +344,8 @@ namespace MELVAVAN
 		{
 			MELVAVANClass melvavan =  (MELVAVANClass)treeMELVAVAN.Tag;
 			MenuItem mnuItem = (MenuItem)sender;
-			// The menu text is "Remove Run N", so the digit sits at index 11 and only one digit is
-			// read. Runs above 9 map to the wrong run.
-			int i = int.Parse(mnuItem.Text.Substring(11,1));
+			// The menu text is "Remove Run N", so the number starts at index 11.
+			int i = int.Parse(mnuItem.Text.Substring(11));
 
 			string strRunField = melvavan.RunFieldName(i);
 
@@ -363,9 +368,8 @@ namespace MELVAVAN
 		{
 			MELVAVANClass melvavan =  (MELVAVANClass)treeMELVAVAN.Tag;
 			MenuItem mnuItem = (MenuItem)sender;
-			// The menu text is "Map Run N", so the digit sits at index 8 and, as with the other
-			// run handlers, only one digit is read.
-			int i = int.Parse(mnuItem.Text.Substring(8,1));
+			// The menu text is "Map Run N", so the number starts at index 8.
+			int i = int.Parse(mnuItem.Text.Substring(8));
 
 			string strRunField = melvavan.RunFieldName(i);
 
@@ -471,10 +475,9 @@ namespace MELVAVAN
 				cboxScheme.Items.Add(s.name);
 			}
 
-			// Any MELVAVANAttr tag counts as an update, but the cast below needs a MELVAVANDerivedAttr.
-			// The popup menu only routes derived attributes here for Properties.
+			// Only a MELVAVANDerivedAttr tag is edited here; any other node gets a new variable.
 			if(melvavan.SelectedNode.Tag != null &&
-				melvavan.SelectedNode.Tag is MELVAVANAttr)
+				melvavan.SelectedNode.Tag is MELVAVANDerivedAttr)
 				isUpdate = true;
 
 			if(isUpdate)
@@ -673,6 +676,11 @@ namespace MELVAVAN
 			catch
 			{
 				MessageBox.Show("Tool not found in ArcToolbox...", "MELVAVAN Attribute");
+				return;
+			}
+			if(cboxScheme.SelectedIndex == -1)
+			{
+				MessageBox.Show("Please select a scheme...", "MELVAVAN Attribute");
 				return;
 			}
 						

@@ -82,7 +82,8 @@ namespace MELVAVAN
 
 		/// <summary>
 		/// Returns quietly when no case is open or the case has no classification layer. Choosing
-		/// Cancel leaves the case open, while Yes saves first and then closes.
+		/// Cancel, or cancelling the save, leaves the case open, while Yes saves first and then
+		/// closes.
 		/// </summary>
 		public void CloseCase()
 		{
@@ -95,6 +96,9 @@ namespace MELVAVAN
 			if (res == System.Windows.Forms.DialogResult.Yes)
 				SaveCase(false);
 			else if (res == System.Windows.Forms.DialogResult.Cancel)
+				return;
+			// A case still without a file was not saved: its file dialog was cancelled.
+			if (res == System.Windows.Forms.DialogResult.Yes && (ext_melvavan.filename == null || ext_melvavan.filename == ""))
 				return;
 			// Clears the tree before the case reference is dropped, so the window never shows
 			// components of a closed case.

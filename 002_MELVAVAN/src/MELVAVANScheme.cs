@@ -283,7 +283,8 @@ namespace MELVAVAN
 			ICursor cur = tab.Search(null,true);
 			IRow r = cur.NextRow();
 			while (r != null && cnt < 1000)
-			{	if (inRange(r.get_Value(fld)) == false) return false;
+			{	// Blank cells never fail validation, as in a discrete scheme.
+				if (!(r.get_Value(fld) is System.DBNull) && inRange(r.get_Value(fld)) == false) return false;
 				r = cur.NextRow(); cnt++;
 			}
 			return true;
@@ -335,6 +336,8 @@ namespace MELVAVAN
 			Pen p = new Pen(Color.Black,1);
 			g.FillRectangle(b,Bounds.X,Bounds.Y,Bounds.Width,Bounds.Height);
 			g.DrawRectangle(p,Bounds.X,Bounds.Y,Bounds.Width,Bounds.Height);
+			b.Dispose();
+			p.Dispose();
 		}
 
 		protected override void Paint(Graphics g,Rectangle Bounds,CurrencyManager Source,int RowNum,bool AlignToRight)
@@ -345,6 +348,8 @@ namespace MELVAVAN
 			Pen p = new Pen(Color.Black,1);
 			g.FillRectangle(b,Bounds.X,Bounds.Y,Bounds.Width,Bounds.Height);
 			g.DrawRectangle(p,Bounds.X,Bounds.Y,Bounds.Width,Bounds.Height);
+			b.Dispose();
+			p.Dispose();
 		}
 
 		protected override void Paint(Graphics g,Rectangle Bounds,CurrencyManager Source,int RowNum,Brush BackBrush,Brush ForeBrush,bool AlignToRight)
@@ -357,6 +362,8 @@ namespace MELVAVAN
 			Pen p = new Pen(Color.Black,1);
 			g.FillRectangle(BackBrush,Bounds.X,Bounds.Y,Bounds.Width,Bounds.Height);
 			g.DrawRectangle(p,Bounds.X,Bounds.Y,Bounds.Width,Bounds.Height);
+			BackBrush.Dispose();
+			p.Dispose();
 		}
 	}
 }

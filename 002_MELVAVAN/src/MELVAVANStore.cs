@@ -37,9 +37,9 @@ namespace MELVAVAN
                                 typeof(MELVAVANTableClassify),
                                 typeof(MELVAVANAssets) };
             XmlSerializer xmls = new XmlSerializer(typeof(MELVAVANClass), extraTypes);
-            xmls.Serialize(sw, lc);
-            // If Serialize throws, Close is never reached and the file stays open.
-            sw.Close();
+            // The file is closed even when Serialize throws.
+            try { xmls.Serialize(sw, lc); }
+            finally { sw.Close(); }
         }
 
         // get an instance of a MELVAVAN from file -///////////////////////////////////////////
@@ -88,17 +88,16 @@ namespace MELVAVAN
         {
             TextWriter sw = new StreamWriter(filename);
             XmlSerializer xmls = new XmlSerializer(typeof(MELVAVANAssets));
-            xmls.Serialize(sw, assets);
-            sw.Close();
+            try { xmls.Serialize(sw, assets); }
+            finally { sw.Close(); }
         }
 
         public MELVAVANAssets Deserialize_Assets(string filename)
         {
             XmlSerializer xmls = new XmlSerializer(typeof(MELVAVANAssets));
             FileStream fs = new FileStream(filename, FileMode.Open);
-            MELVAVANAssets assets = (MELVAVANAssets)xmls.Deserialize(fs);
-            fs.Close();
-            return assets;
+            try { return (MELVAVANAssets)xmls.Deserialize(fs); }
+            finally { fs.Close(); }
         }
         #endregion
     }

@@ -57,6 +57,7 @@ namespace MELVAVAN
                 FormOptions f = new FormOptions(m_application, ext.ext_melvavan);
                 // Shown modally, so the map application waits until it is closed.
                 f.ShowDialog();
+                f.Dispose();
             }
         }
 

@@ -1,5 +1,9 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
+using ESRI.ArcGIS.Carto;
+using ESRI.ArcGIS.Geodatabase;
 using Xunit;
 
 namespace MELVAVAN.Tests
@@ -28,6 +32,38 @@ namespace MELVAVAN.Tests
 					Assert.Same(s.Layer, s.Case.classifyLayer);
 					foreach (string scheme in new string[] { "Default-Ascii", "Default-Type", "Default-Management", "DefaultYesNo", "Default-Ascii-5pt", "Default-Management-5pt" })
 						Assert.NotNull(s.Case.GetScheme(scheme));
+				});
+			}
+		}
+
+		[Fact]
+		public void NewCaseTakesTheChosenLayerAndOffersNoBlankLandUse()
+		{
+			using (Session s = new Session())
+			{
+				Ui.Run(() =>
+				{
+					File.AppendAllText(s.LayerFile, ",Low,1,0,Good,3.5,20,30,50,100\n");
+					string other = Path.Combine(s.Dir, "other.csv");
+					File.Copy(s.LayerFile, other);
+					IFeatureLayer first = new FeatureLayerClass();
+					first.FeatureClass = new CsvFeatureClass(other);
+					first.Name = "other";
+					s.Host.Map.AddLayer(first);
+					Ui.Answer(form =>
+					{
+						ComboBox layers = Ui.Find<ComboBox>(form, "cboxLayer");
+						Assert.Equal(new object[] { "other", "landuse" }, layers.Items.Cast<object>().ToArray());
+						layers.SelectedItem = "landuse";
+						Ui.Find<ComboBox>(form, "cboxField").SelectedItem = "LandUse";
+						ListBox choice = Ui.Find<ListBox>(form, "lboxChoice");
+						Assert.DoesNotContain(DBNull.Value, choice.Items.Cast<object>());
+						choice.SelectedItems.Add("Forest");
+						Ui.Press(form, "Add");
+						Ui.Press(form, "Accept");
+					});
+					s.Click("MELVAVAN Case", "New");
+					Assert.Same(s.Layer, s.Case.classifyLayer);
 				});
 			}
 		}
@@ -77,6 +113,9 @@ namespace MELVAVAN.Tests
 
 					s.Close();
 					s.Layer.Name = "renamed";
+					Ui.Answer(Ui.File(file), Ui.Message("Classification layer 'landuse' not found", "No"));
+					s.Click("MELVAVAN Case", "Open");
+					Assert.Null(s.Case.classifyLayer);
 					Ui.Answer(Ui.File(file), Ui.Message("Classification layer 'landuse' not found", "Yes"), list =>
 					{
 						Assert.Equal(new object[] { "renamed" }, new System.Collections.ArrayList(((ListBox)Ui.All(list).Find(c => c is ListBox)).Items).ToArray());
@@ -100,6 +139,9 @@ namespace MELVAVAN.Tests
 					Ui.Answer(Ui.Message("Do you want to save current case", "Cancel"));
 					s.Click("MELVAVAN Case", "Close");
 					Assert.NotNull(s.Case);
+					Ui.Answer(Ui.Message("Do you want to save current case", "Yes"), dialog => Ui.Press(dialog, "Cancel"));
+					s.Click("MELVAVAN Case", "Close");
+					Assert.NotEmpty(s.Tree.Nodes);
 					s.Close();
 					Assert.Null(s.Case);
 					Assert.Empty(s.Tree.Nodes);

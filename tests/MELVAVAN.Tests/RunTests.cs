@@ -232,6 +232,19 @@ namespace MELVAVAN.Tests
 					Assert.Equal(-1, s.Layer.FeatureClass.FindField("Susceptibility_1"));
 					Assert.DoesNotContain("SusceptibilityUncertainty_1", File.ReadAllLines(s.LayerFile)[0]);
 					Assert.DoesNotContain("Map Run 1", s.TreeMenu("Susceptibility"));
+
+					// Runs numbered 10 and up are read whole.
+					IFieldEdit field = new FieldClass();
+					field.Name = "Risk_11";
+					field.Type = esriFieldType.esriFieldTypeString;
+					s.Layer.FeatureClass.AddField(field);
+					Run(s, "Susceptibility", "Run...", 12);
+					Run(s, "Susceptibility", "Run 12", 12);
+					s.TreeMenu("Susceptibility", "Map Run 12");
+					Assert.Equal("Susceptibility_12", s.Host.Map.get_Layer(0).Name);
+					s.TreeMenu("Susceptibility", "Remove Run 12");
+					Assert.Equal(-1, s.Layer.FeatureClass.FindField("Susceptibility_12"));
+					Assert.Equal(11, s.Case.RunCount());
 				});
 			}
 		}

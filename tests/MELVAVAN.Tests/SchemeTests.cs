@@ -158,6 +158,51 @@ namespace MELVAVAN.Tests
 		}
 
 		[Fact]
+		public void SchemeInUseUnderManagementIsKeptAndAVariableWhoseSchemeIsGoneAsksForOne()
+		{
+			using (Session s = new Session())
+			{
+				Ui.Run(() =>
+				{
+					s.NewCase("Forest");
+					MELVAVANScheme care = new MELVAVANSchemeDiscrete();
+					care.name = "Care";
+					foreach (string state in new string[] { "Good", "Fair", "Poor" })
+					{
+						care.addState(state, 0);
+						care.addEntry(state, state);
+					}
+					s.Case.schemes.Add(care);
+					Ui.Answer(VariableTests.Variable("Practice", "Practice", "Care"), VariableTests.Variable("Share", null, "Care"));
+					s.TreeMenu("Management/Forest", "Add", "Attribute Value...");
+					s.TreeMenu("Management/Forest", "Add", "Constant Probability...");
+					Ui.Answer(form =>
+					{
+						Ui.Find<ComboBox>(form, "cboxSchemes").SelectedItem = "Care";
+						Ui.Answer(Ui.Message("Scheme in use by Practice for Forest component"));
+						Ui.Press(form, "btnDelScheme");
+						Ui.Press(form, "OK");
+					});
+					s.Click("Tools", "Scheme Manager");
+					Assert.Same(care, s.Case.GetScheme("Care"));
+
+					s.Case.schemes.Remove(care);
+					foreach (string variable in new string[] { "Practice", "Share" })
+					{
+						Ui.Answer(form =>
+						{
+							Ui.Answer(Ui.Message("Please select a scheme"));
+							Ui.Press(form, "Apply");
+							Ui.Press(form, "Cancel");
+						});
+						s.TreeMenu("Management/Forest/" + variable, "Properties...");
+						Assert.Equal("Care", ((MELVAVANAttr)s.Node("Management/Forest/" + variable).Tag).scheme);
+					}
+				});
+			}
+		}
+
+		[Fact]
 		public void DiscreteSchemeMatchesIntegersAcrossTypesAndTreatsBlanksAsPresent()
 		{
 			MELVAVANSchemeDiscrete type = new MELVAVANSchemeDiscrete();
@@ -226,6 +271,11 @@ namespace MELVAVAN.Tests
 					Assert.True(slope.validateShallow(table, table.FindField("Slope")));
 					Assert.True(slope.validateShallow(table, table.FindField("Erosion")));
 					Assert.False(slope.validateShallow(table, table.FindField("Soil")));
+					ICursor rows = table.Update(null, false);
+					IRow row = rows.NextRow();
+					row.set_Value(table.FindField("Slope"), DBNull.Value);
+					rows.UpdateRow(row);
+					Assert.True(slope.validateShallow(table, table.FindField("Slope")));
 				});
 			}
 		}

@@ -81,6 +81,9 @@ namespace MELVAVAN.Tests
 					Assert.Same(assets, s.Node("Asset_Value").Tag);
 					s.TreeMenu("Asset_Value", "Clear Table...");
 					Assert.Null(s.Node("Asset_Value").Tag);
+					Ui.Answer(form => Ui.Press(form, "Accept"));
+					s.TreeMenu("Asset_Value", "Table...");
+					Assert.False(((MELVAVANAssets)s.Node("Asset_Value").Tag).ValidEconValues());
 				});
 			}
 		}
@@ -200,6 +203,10 @@ namespace MELVAVAN.Tests
 			table.UpdateFromDataTable(shown);
 			Assert.Equal(new string[] { "Low", "Moderate", "Moderate", "Moderate", "High", "High" }, Column(table.data, 2));
 			Assert.True(table.ValidValues());
+			// The first and last rows alike leave no range: the row between takes the last outcome.
+			shown.Rows[0][2] = "High";
+			table.UpdateFromDataTable(shown);
+			Assert.Equal("High", table.data[3][2]);
 		}
 	}
 }

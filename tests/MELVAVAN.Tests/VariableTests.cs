@@ -86,7 +86,7 @@ namespace MELVAVAN.Tests
 						rows.Rows[0]["Percentage"] = 25;
 						rows.Rows[1]["Percentage"] = 25;
 						rows.Rows[2]["Percentage"] = 50;
-						Ui.Answer(Ui.Message("States cannot contain '.'"), Ui.Message("Please enter a name for variable"), Ui.Message("States cannot contain '-'"), Ui.Message("States cannot contain '-'"));
+						Ui.Answer(Ui.Message("States cannot contain '.'"), Ui.Message("Please enter a name for variable"), Ui.Message("States cannot contain '-'"), Ui.Message("States cannot contain '-'"), Ui.Message("Please enter a percentage for each state"));
 						TextBox name = Ui.Find<TextBox>(form, "tboxName");
 						name.Text = "a.b";
 						name.Text = "";
@@ -94,6 +94,9 @@ namespace MELVAVAN.Tests
 						name.Text = "Slope-2";
 						Ui.Press(form, "Apply");
 						name.Text = "Slope";
+						rows.Rows[2]["Percentage"] = DBNull.Value;
+						Ui.Press(form, "Apply");
+						rows.Rows[2]["Percentage"] = 50;
 						Ui.Press(form, "Apply");
 					});
 					s.TreeMenu("Sensitivity", "Add", "Constant Probability...");
@@ -128,6 +131,8 @@ namespace MELVAVAN.Tests
 						ComboBox schemes = Ui.Find<ComboBox>(form, "cboxScheme");
 						Assert.Equal("Default-Ascii", schemes.SelectedItem);
 						schemes.SelectedItem = "Default-Management";
+						Ui.Answer(Ui.Message("Please select a field for each state"));
+						Ui.Press(form, "Apply");
 						DataGrid grid = Ui.Find<DataGrid>(form, "datagrid");
 						string[] fields = { "PctLow", "PctModerate", "PctHigh" };
 						for (int row = 0; row < fields.Length; row++)
