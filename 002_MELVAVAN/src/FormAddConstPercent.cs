@@ -83,13 +83,13 @@ namespace MELVAVAN
 		private void cboxScheme_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			MELVAVANClass melvavan = (MELVAVANClass)Tag;
+			datatable_mixed.Clear();
 			// With no selection the grid is left empty.
-			if (cboxScheme.SelectedIndex == -1) { datatable_mixed.Clear(); return; }
+			if (cboxScheme.SelectedIndex == -1) return;
 			// The combo box items were added in the same order as melvavan.schemes, so the selected
 			// index maps directly to the scheme.
 			MELVAVANScheme s = (MELVAVANScheme)melvavan.schemes[cboxScheme.SelectedIndex];
 
-            datatable_mixed.Clear();
             // Integer division drops the remainder, so the defaults may not add up to 100; with 3
             // states each row gets 33, totalling 99. A scheme with zero states makes this divide
             // by zero.

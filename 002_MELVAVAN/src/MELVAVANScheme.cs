@@ -283,8 +283,9 @@ namespace MELVAVAN
 			ICursor cur = tab.Search(null,true);
 			IRow r = cur.NextRow();
 			while (r != null && cnt < 1000)
-			{	// Blank cells never fail validation, as in a discrete scheme.
-				if (!(r.get_Value(fld) is System.DBNull) && inRange(r.get_Value(fld)) == false) return false;
+			{	object val = r.get_Value(fld);
+				// Blank cells never fail validation, as in a discrete scheme.
+				if (!(val is System.DBNull) && inRange(val) == false) return false;
 				r = cur.NextRow(); cnt++;
 			}
 			return true;
