@@ -358,7 +358,7 @@ namespace MELVAVAN
 			{
 				// Updating edits the node's existing object in place rather than creating a new
 				// one.
-				attr = (MELVAVANAttrPercent)((MELVAVANAttrPercent)mgr.SelectedNode.Tag);
+				attr = (MELVAVANAttrPercent)mgr.SelectedNode.Tag;
 			}
 			else
 			{

@@ -37,7 +37,7 @@ namespace MELVAVAN
 			m_application = app;
 			// Tag carries the MELVAVANClass instance; every handler below casts it back, so it must be
 			// set before any handler can fire.
-			this.Tag = (object)melvavan;
+			this.Tag = melvavan;
 
 			// The designer leaves both scheme groups disabled; they are enabled here only once the
 			// current defaults have been loaded into the radios.
@@ -363,7 +363,7 @@ namespace MELVAVAN
 				melvavan.fileNetwork = "";
 				cboxAssetsBN.Enabled = false;
 				TreeNode node = melvavan.FindNode("Asset_Value");
-				node.Tag = (object)null;
+				node.Tag = null;
 			}	
 			else 
 			{
@@ -388,7 +388,7 @@ namespace MELVAVAN
 				// Switching to a network also drops the child nodes under Asset_Value; switching
 				// to an attribute clears only the node's Tag.
 				node.Nodes.Clear();
-				node.Tag = (object)null;
+				node.Tag = null;
 			}	
 			else 
 			{

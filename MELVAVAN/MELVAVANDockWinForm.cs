@@ -353,7 +353,7 @@ namespace MELVAVAN
 			// field itself is removed after the map layer.
 			for(int j=0; j<mxArcGIS.ActiveView.FocusMap.LayerCount; j++)
 			{
-				ILayer l = (ILayer) mxArcGIS.ActiveView.FocusMap.get_Layer(j);
+				ILayer l = mxArcGIS.ActiveView.FocusMap.get_Layer(j);
 				if(l is IFeatureLayer && l.Name == strRunField)
 				{
 					mxArcGIS.ActiveView.FocusMap.DeleteLayer(l);
@@ -376,7 +376,7 @@ namespace MELVAVAN
 			// CHECK TO SEE IF MAP LAYER EXISTS ALREADY
 			for(int j=0; j<mxArcGIS.ActiveView.FocusMap.LayerCount; j++)
 			{
-				ILayer l = (ILayer) mxArcGIS.ActiveView.FocusMap.get_Layer(j);
+				ILayer l = mxArcGIS.ActiveView.FocusMap.get_Layer(j);
 				// A layer named after the run field means this run is already mapped, so no
 				// duplicate is added.
 				if(l is IFeatureLayer && l.Name == strRunField)
@@ -394,7 +394,7 @@ namespace MELVAVAN
 			}
 
 			// FIND WHICH SCHEME WAS ACTUALLY USED
-			IGeoFeatureLayer joinLayer = (IGeoFeatureLayer) new FeatureLayerClass();
+			IGeoFeatureLayer joinLayer = new FeatureLayerClass();
 			joinLayer.FeatureClass = leftLayer.FeatureClass;
 			joinLayer.Name = strRunField;
 			

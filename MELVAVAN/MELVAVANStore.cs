@@ -74,8 +74,7 @@ namespace MELVAVAN
             // into UTF-8 bytes for the serializer.
             MemoryStream memoryStream = new MemoryStream(utf8.GetBytes(replacedString));
 
-            MELVAVANClass l = (MELVAVANClass)xmls.Deserialize(memoryStream);
-            return l;
+            return (MELVAVANClass)xmls.Deserialize(memoryStream);
         }
         # endregion
 

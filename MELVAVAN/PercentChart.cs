@@ -65,7 +65,7 @@ namespace MELVAVAN {
       this.picture.Size = new System.Drawing.Size(312, 312);
       this.picture.TabIndex = 0;
       this.picture.TabStop = false;
-      this.Controls.Add((System.Windows.Forms.Control)this.picture);
+      this.Controls.Add(this.picture);
       this.Name = "PercentChart";
       this.Size = new System.Drawing.Size(312, 312);
       this.Paint += new System.Windows.Forms.PaintEventHandler(this.UserControl_Paint);
@@ -200,7 +200,7 @@ namespace MELVAVAN {
             g.DrawString(i.ToString(), 
                          new Font(this.Font.Name, 7), 
                          System.Drawing.Brushes.Black, 
-                         new PointF(0, (float)(yttersta-((int)(scaleFactor*i)+marginTop+7))));
+                         new PointF(0, yttersta-((int)(scaleFactor*i)+marginTop+7)));
           }
         gainsboroPen.Dispose();
       }
