@@ -371,7 +371,6 @@ namespace MELVAVAN
 		private void assetTable_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			DataGrid dg = (DataGrid)sender;
-			DataTable dt = (DataTable)dg.DataSource;
 			DataGrid.HitTestInfo hit;
 			DataGridTableStyle myStyle;
 			DataGridTextBoxColumn tboxCol;

@@ -97,8 +97,6 @@ namespace MELVAVAN
 			             IFeatureLayer layer, IField fld, string[] attrs) {
 			
 			this.appArcGIS = app;
-			IMxDocument doc = this.appArcGIS.Document as IMxDocument;
-			IActiveView view = doc.ActiveView;
 
 			this.classifyLayer = layer;
 			this.s_classifyLayer = layer.Name;
@@ -296,7 +294,6 @@ namespace MELVAVAN
 		public int RunCount() {
 			IDisplayTable dispTable = (IDisplayTable)this.classifyLayer;
 			ITable attributeTable = dispTable.DisplayTable;
-			ListDictionary dict = new ListDictionary();
 			
 			int num=0, max = 0;
 			for(int i=0; i<attributeTable.Fields.FieldCount; i++) {
@@ -1131,7 +1128,6 @@ namespace MELVAVAN
 			// ------------------------
 
 			ITable table = (ITable)this.classifyLayer.FeatureClass;
-			IDataset pDataset = (IDataset)table;
 			String fieldName;
 			int index;
 			int indexHNC;

@@ -684,11 +684,6 @@ namespace MELVAVAN
 				return;
 			}
 						
-			MELVAVANScheme lScheme;
-			// The combo items were filled in the same order as melvavan.schemes, so the selected index
-			// matches the scheme.
-			lScheme = (MELVAVANScheme)melvavan.schemes[cboxScheme.SelectedIndex];
-
 			da.name = tboxName.Text;
 			da.scheme = cboxScheme.Text;
 			da.toolname = tboxTool.Text;
