@@ -110,9 +110,10 @@ namespace MELVAVAN
 					double[] percent = new double[data.Length];
 					// With the same outcome in the first and last rows there is no range to scale
 					// by, so every fraction is 0 and unreduced rows take the last row's outcome.
+					bool hasRange = IndexVal(data[0][outindex]) != IndexVal(data[data.Length-1][outindex]);
 					for(int i = 0; i<data.Length; i++)
 					{
-						if(this.dataReduced[i] && IndexVal(data[0][outindex]) != IndexVal(data[data.Length-1][outindex]))
+						if(this.dataReduced[i] && hasRange)
 							percent[i] = (IndexVal(data[i][outindex]) - IndexVal(data[data.Length-1][outindex])) / (IndexVal(data[0][outindex]) - IndexVal(data[data.Length-1][outindex]));
 						else
 							percent[i] = 0;
